@@ -1,0 +1,11 @@
+/// <summary>
+/// Categories of planet surface details.
+/// </summary>
+public enum PropType
+{
+    Information,
+    Atmosphere,
+    Hydrosphere,
+    Cryosphere,
+    Biosphere
+}
