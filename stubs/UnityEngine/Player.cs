@@ -62,7 +62,7 @@ namespace UnityEngine
             Time.deltaTime = 1 / 60f;
             Time.time += Time.deltaTime;
 
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
                 if (!b.started && b.gameObject.activeInHierarchy)
                 {
                     b.started = true;
@@ -70,7 +70,7 @@ namespace UnityEngine
                 }
             if (pressed != null)
                 Send(pressed, "OnMouseDrag");
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
                 if (b.started && b.gameObject != null && b.gameObject.activeInHierarchy)
                     b.Send("Update");
 
@@ -89,9 +89,6 @@ namespace UnityEngine
             if (reload)
                 Load(scene);
         }
-
-        static List<MonoBehaviour> Behaviours() =>
-            objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
 
         static void Send(GameObject target, string message)
         {

@@ -61,6 +61,14 @@ public class JobTests
         Assert.True((expected - actual).magnitude < 0.01f, $"expected {expected}, got {actual}");
     }
 
+    static void AssertReloadsAfter(float seconds)
+    {
+        PlanetModel model = Model;
+        Player.Step(seconds);
+        Assert.True(model == null, "the scene reloaded");
+        Assert.NotNull(GameObject.Find("Main Menu Canvas"));
+    }
+
     [Fact]
     public void StartUp()
     {
@@ -298,10 +306,7 @@ public class JobTests
         // "Delivery complete" shows for 4 s, then the counter; the scene reloads 10 s after the win.
         Player.Step(4);
         Assert.Equal("Population Saved!", Counter);
-        PlanetModel model = Model;
-        Player.Step(3);
-        Assert.True(model == null, "the scene reloaded");
-        Assert.NotNull(GameObject.Find("Main Menu Canvas"));
+        AssertReloadsAfter(3);
     }
 
     [Fact]
@@ -311,10 +316,7 @@ public class JobTests
         for (int s = 0; s < 600 && Counter != "Game Over"; s++)
             Player.Step(1);
         Assert.Equal("Game Over", Counter);
-        PlanetModel model = Model;
-        Player.Step(10.1f);
-        Assert.True(model == null, "the scene reloaded");
-        Assert.NotNull(GameObject.Find("Main Menu Canvas"));
+        AssertReloadsAfter(10.1f);
     }
 
     [Fact]
