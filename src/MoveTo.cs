@@ -83,20 +83,20 @@ public class MoveTo : MonoBehaviour {
 	void Update () {
 		if (this.startTime >= 0) {
 			float t = Time.time - startTime;
+			endDelegate end = null;
 			if (t > Duration) {
 				t = Duration;
 				this.startTime = -1;
 
-				// The callback runs before this frame applies the final position and rotation.
-				if (this.endCallback != null) {
-					this.endCallback();
-				}
+				// The callback runs after this frame applies the final position and rotation, so a
+				// move it starts begins at this move's target.
+				end = this.endCallback;
 			} 
 
 			if (Smooth) {
 				t = ani.Evaluate (t);
 			} else {
-				t /= Duration;
+				t = Duration > 0 ? t / Duration : 1;
 			}
 
 			if (doPosition) {
@@ -117,6 +117,10 @@ public class MoveTo : MonoBehaviour {
 				Quaternion newRotation = Quaternion.Euler (TargetRotation);
 				Quaternion interp = Quaternion.Lerp (startRotation, newRotation, t);
 				this.gameObject.transform.localRotation = interp;
+			}
+
+			if (end != null) {
+				end();
 			}
 		}
 	}

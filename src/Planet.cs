@@ -148,6 +148,8 @@ public class Planet : MonoBehaviour
 
 	public void Select()
 	{
+		// A deselect still pending from before must not clear the priority again.
+		CancelInvoke("DeselectComplete");
 		PlanetRenderer r = GetComponentInChildren<PlanetRenderer>();
 		r.Priority = true;
 	}

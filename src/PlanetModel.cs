@@ -401,7 +401,9 @@ public class PlanetModel : MonoBehaviour
             p.Teleport();
             Destroy(order.gameObject);
             // Each delivery frees a slot, so a replacement is spawned at once rather than waiting
-            // for the timer.
+            // for the timer; the delivered planet leaves the list now and is destroyed after its
+            // effect.
+            planets.Remove(p);
             NewPlanet();
         }
         else

@@ -86,6 +86,12 @@ public class PlanetProperties : MonoBehaviour
 
     public void ShowPanel (GameObject show)
     {
+        // The panel shown before moves back out; the property panel's pose is set again below.
+        if (visPanel != null && visPanel != show)
+        {
+            Close(false);
+        }
+
         MoveTo m = show.GetComponent<MoveTo>();
         if (m != null)
         {

@@ -105,6 +105,22 @@ public class JobTests
     }
 
     [Fact]
+    public void AMoveStartedByAnEndingMoveBeginsAtItsTarget()
+    {
+        MoveTo m = GameObject.Find("Earth").GetComponent<MoveTo>();
+        // Ends between two frames, so the frame before its end is still short of the target.
+        m.Duration = 0.99f;
+        Vector3 start = Vector3.zero;
+        m.StartMove(new Vector3(10, 0, 0), () =>
+        {
+            start = m.transform.localPosition;
+            m.StartMove(new Vector3(10, 50, 0));
+        });
+        Player.Step(1.1f);
+        AssertNear(new Vector3(10, 0, 0), start);
+    }
+
+    [Fact]
     public void PlanetsAndAsteroidsSpawnIntoTheirSlots()
     {
         Play();
