@@ -73,7 +73,6 @@ public class PlanetRenderer : MonoBehaviour
         // A random offset into noise space gives each planet a different surface.
         ori = Random.insideUnitSphere * 100;
 
-        float time = Time.realtimeSinceStartup;
         // Mip level 2 shifts 2048x1024 right by 2, giving a 512x256 height map.
         GenerateNoiseTexture(2);
 
@@ -104,7 +103,7 @@ public class PlanetRenderer : MonoBehaviour
             float p = (float)c / colours.Length;
             // Rescales height so the water level maps to 0; e.g. hydro 0.5 and p 0.75 give hp 0.5.
             // If hydro is 1 this divides by zero.
-            float hp = ((p - planet.hydro)) / (1 - planet.hydro);
+            float hp = (p - planet.hydro) / (1 - planet.hydro);
             Color vc = VegColour.Evaluate(hp).linear;
             Color rc = RockColour.Evaluate(p).linear;
             // Ice reduces visible life, matching the biosphere percentage shown in the panel.

@@ -3,7 +3,6 @@
 // frames and turns a pointer's press, move and release into OnMouse messages.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
@@ -130,12 +129,9 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
-
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
     public static class Input
