@@ -178,7 +178,6 @@ public class PlanetModel : MonoBehaviour
             }
             gameObject.GetComponent<PlanetProperties>().Close(true);
 
-            RectTransform panel = GameObject.Find("Property Panel").GetComponent<RectTransform>();
             MoveTo m = RenderCamera.GetComponent<MoveTo>();
             m.TargetPosition = new Vector3(-20, -20, -150);
             m.TargetRotation = new Vector3(0, 0, 0);
