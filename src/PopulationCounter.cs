@@ -11,10 +11,10 @@ public class PopulationCounter : MonoBehaviour
     float updateFreq;
     bool gameOver;
 
+    float timer = 300;
     /// <summary>
     /// Three accepted deliveries win the game.
     /// </summary>
-    float timer = 300;
     int winCounter = 3;
 
     // Start is called before the first frame update
@@ -23,8 +23,8 @@ public class PopulationCounter : MonoBehaviour
         population = 7590000000;
         ratePerSecond = 2.7f;
 
-        System.TimeSpan issueTime = System.DateTime.UtcNow - new System.DateTime(2018, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-        double time = issueTime.TotalSeconds;
+        System.TimeSpan elapsed = System.DateTime.UtcNow - new System.DateTime(2018, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+        double time = elapsed.TotalSeconds;
         // Starts from a baseline and adds 2.7 people per second elapsed since the reference date,
         // so the start value depends on the clock.
         population += (long)(time * ratePerSecond);
