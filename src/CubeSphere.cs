@@ -131,7 +131,7 @@ public class CubeSphere : MonoBehaviour
     void CreateTriangles()
     {
         // Sized for 12·gridSize² triangles of 3 indices in each of the 4 quarters.
-        int[] trianglesZ = new int[(gridSize * gridSize) * 12 * 3 * 4];
+        int[] triangles = new int[(gridSize * gridSize) * 12 * 3 * 4];
         int ti = 0;
 
         for (int quad = 0; quad < 4; quad++)
@@ -150,9 +150,9 @@ public class CubeSphere : MonoBehaviour
             {
                 for (int x = 0; x < gridSize - 1; x++, v++)
                 {
-                    ti = SetQuad(trianglesZ, ti, v + gridSize, v + gridSize + 1, v, v + 1);
+                    ti = SetQuad(triangles, ti, v + gridSize, v + gridSize + 1, v, v + 1);
                 }
-                ti = SetQuad(trianglesZ, ti, v + gridSize, t2 + gridSize * 2 - y - 1, v, t2 + gridSize * 2 - y);
+                ti = SetQuad(triangles, ti, v + gridSize, t2 + gridSize * 2 - y - 1, v, t2 + gridSize * 2 - y);
             }
             for (int z = gridSize; z > -gridSize; z--, v++)
             {
@@ -162,31 +162,31 @@ public class CubeSphere : MonoBehaviour
                     // midlines it sits.
                     if ((x < gridSize && z > 0) || (x >= gridSize && z <= 0))
                     {
-                        ti = SetQuad(trianglesZ, ti, v + 2 + gridSize * 2, v + 1, v + ring, v);
+                        ti = SetQuad(triangles, ti, v + 2 + gridSize * 2, v + 1, v + ring, v);
                     }
                     else
                     {
-                        ti = SetQuad(trianglesZ, ti, v + ring, v + 2 + gridSize * 2, v, v + 1);
+                        ti = SetQuad(triangles, ti, v + ring, v + 2 + gridSize * 2, v, v + 1);
                     }
                 }
             }
             int t1 = v + ring;
             for (int x = 0; x < gridSize - 1; x++, v++)
             {
-                ti = SetQuad(trianglesZ, ti, v + 2 + gridSize * 2, v + 1, v + ring, v);
+                ti = SetQuad(triangles, ti, v + 2 + gridSize * 2, v + 1, v + ring, v);
             }
-            ti = SetQuad(trianglesZ, ti, t1 - gridSize, t1 - gridSize - 1, v + ring, v);
+            ti = SetQuad(triangles, ti, t1 - gridSize, t1 - gridSize - 1, v + ring, v);
             v += gridSize + 2;
             for (int z = gridSize; z > 1; z--, v++)
             {
                 for (int x = 0; x < gridSize - 1; x++, v++)
                 {
-                    ti = SetQuad(trianglesZ, ti, v + gridSize + 1, v + 1, v + gridSize, v);
+                    ti = SetQuad(triangles, ti, v + gridSize + 1, v + 1, v + gridSize, v);
                 }
-                ti = SetQuad(trianglesZ, ti, t1 - z + 1, t1 - z, v + gridSize, v);
+                ti = SetQuad(triangles, ti, t1 - z + 1, t1 - z, v + gridSize, v);
             }
         }
-        mesh.SetTriangles(trianglesZ, 0);
+        mesh.SetTriangles(triangles, 0);
     }
 
     /// <summary>
